@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class EffectManager : MonoBehaviour {
+    public ParticleSystem HitParticle;
+
+    public GameObject Ball;
+    public GameObject Racket;
+
+    public Material Racket_Material;
+    public Material Ball_Material;
+    // Use this for initialization
+    void Start () {
+        
+        EventManager.Instance.OnBallHitWithRacket.AddListener(() => {
+
+            // Places the burst slightly below the ball's centre, where it meets the racket.
+            HitParticle.gameObject.transform.position = new Vector3(Ball.transform.position.x, Ball.transform.position.y - 0.0979588f, Ball.transform.position.z);
+            HitParticle.gameObject.SetActive(true);
+            HitParticle.Play();
+
+        });
+        EventManager.Instance.OnLevelUp.AddListener(()=>
+        {
+            // Random hue at full saturation, brightness 0.5–1, opaque. The materials are shared,
+            // so every object using them changes.
+            Racket_Material.color= Random.ColorHSV(0,1,1,1,0.5f,1,1,1);
+            Ball_Material.color = Random.ColorHSV(0, 1, 1, 1, 0.5f, 1, 1, 1);
+        });
+    }
+}

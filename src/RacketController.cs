@@ -1,0 +1,182 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class RacketController : MonoBehaviour
+{
+    int score;
+    public Text Text_Score;
+
+    public Rigidbody Ball;
+    public Text Text_HighScore;
+
+
+    public float Speed;
+    public GameObject CenterPointX, CenterPointZ;
+    public GameObject Racket;
+
+    Vector3 differenceX, differenceZ;
+
+    public float MinX;
+    public float MaxX;
+
+    public float MinZ;
+    public float MaxZ;
+
+
+    //Accelerometer
+
+    Vector3 DefaultPos;
+
+    bool isGameStarted;
+
+    float TranslateX, TranslateZ;
+
+    float OldTranslateX, OldTranslateZ;
+
+    private Vector3 wantedDeadZone = Vector3.zero;
+
+    private Vector3 _InputDir;
+
+    Matrix4x4 calibrationMatrix;
+
+
+    void Start()
+    {
+
+        DefaultPos = this.transform.position;
+
+        // The tilt at the moment play starts becomes the neutral pose; a resume recalibrates but
+        // keeps the score.
+        EventManager.Instance.OnGameStart.AddListener((bool isResume) =>
+        {
+            calibrateAccelerometer();
+            _InputDir = GetAccelerometer(Input.acceleration);
+            TranslateX = _InputDir.x;
+            TranslateZ = _InputDir.y;
+            if (!isResume)
+            {
+                score = 0;
+                Text_Score.text = "00";
+            }
+
+            isGameStarted = true;
+        });
+
+        // Keeps the larger of run score and stored high score, then sends the stat and saves.
+        EventManager.Instance.OnGameOver.AddListener(() =>
+        {
+            isGameStarted = false;
+            if (score > GameDataManager.Instance.gameData.HighScore)
+            {
+                GameDataManager.Instance.gameData.HighScore = score;
+            }
+            PlayFabManager.Instance.UpdatePlayerStat(PlayFabManager.PlayFabStats.HighScore.ToString(), GameDataManager.Instance.gameData.HighScore);
+            PlayFabManager.Instance.SendGameData();
+            EventManager.Instance.OnGameDataUpdatedSuccessfuly.Invoke();
+        });
+
+        EventManager.Instance.OnNextLevelStart.AddListener(() =>
+        {
+            isGameStarted = true;
+        });
+
+        EventManager.Instance.OnLevelUp.AddListener(() =>
+        {
+            isGameStarted = false;
+        });
+
+    }
+
+
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (isGameStarted)
+        {
+            _InputDir = GetAccelerometer(Input.acceleration);
+            TranslateX = _InputDir.x;
+            TranslateZ = _InputDir.y;
+
+            // X is negated so tilting one way moves the racket that way on screen; device y tilt
+            // drives world z.
+            transform.Translate(-TranslateX * Time.deltaTime * Speed, 0, TranslateZ*Time.deltaTime*Speed);
+
+            // Y is pinned to the start height so the racket only slides in the clamped X/Z area.
+            transform.position = new Vector3(Mathf.Clamp(transform.position.x, MinX, MaxX), DefaultPos.y, (Mathf.Clamp(transform.position.z, MinZ, MaxZ)));
+
+      
+           
+            differenceX = CenterPointX.transform.position - Racket.transform.position;
+            differenceZ = CenterPointZ.transform.position - Racket.transform.position;
+            // Tilts the racket towards the two centre points, so it leans more the further it is
+            // from them.
+            float angle1 = Mathf.Atan2(differenceX.y, differenceX.x) * Mathf.Rad2Deg;
+            float angle2 = Mathf.Atan2(differenceZ.z, differenceZ.y) * Mathf.Rad2Deg;
+
+            Racket.transform.rotation = Quaternion.Euler(angle2, 0, angle1 + 90);
+        }
+    }
+
+
+
+    void OnCollisionEnter(Collision col)
+    {
+        if (col.gameObject.tag.Equals("Ball")) 
+        {
+            SoundManager.Instance.PlayBallHit();
+            EventManager.Instance.OnBallHitWithRacket.Invoke();
+            AddForce();
+            // The ball is always pushed, but score is only added while play is running, not during
+            // a level-up pause.
+            if (isGameStarted)
+            {
+                IncreaseScore();
+            }
+        }
+    }
+
+    void IncreaseScore()
+    {
+        // With Star.Xp not 1 the score can jump past multiples of 15 and skip level-up.
+        score+=Star.Xp;
+        // Pads single digits: 7 shows as "07".
+        if (score < 10)
+        {
+            Text_Score.text = "0" + score.ToString();
+        }
+        else
+        {
+            Text_Score.text = score.ToString();
+        }
+
+        // Level-up fires on exact multiples: 15, 30, 45.
+        if (score % 15 == 0)
+        {
+            EventManager.Instance.OnLevelUp.Invoke();
+        }
+    }
+
+    void AddForce()
+    {
+        Ball.AddForce(Vector3.up * 1f, ForceMode.Impulse);
+    }
+
+    private Vector3 GetAccelerometer(Vector3 accelerator)
+    {
+        Vector3 accel = calibrationMatrix.MultiplyVector(accelerator);
+        return accel;
+    }
+
+    /// <summary>
+    /// Builds the inverse of the rotation taking (0,0,-1) to the current reading, so holding the
+    /// device as at calibration reads as (0,0,-1) and gives zero x and y movement.
+    /// </summary>
+    public void calibrateAccelerometer()
+    {
+        wantedDeadZone = Input.acceleration;
+        Quaternion rotateQuaternion = Quaternion.FromToRotation(new Vector3(0f, 0f, -1f), wantedDeadZone);
+        Matrix4x4 matrix = Matrix4x4.TRS(Vector3.zero, rotateQuaternion, new Vector3(1f, 1f, 1f));
+        calibrationMatrix = matrix.inverse;
+    }
+}
