@@ -301,6 +301,8 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
+        public int childCount => children.Count;
+
         /// <summary>
         /// Moves along the object's own axes.
         /// </summary>
