@@ -123,13 +123,12 @@ public class PlayFabManager : MonoBehaviour
                     {
                         UpdatePlayerDisplayName();
                     }
-                    // UpdatePlayerStat returns at once while IsLogin is false, and IsLogin is set
-                    // only a few lines below, so this call sends nothing.
+                    // IsLogin is set first, as on iOS, since UpdatePlayerStat sends nothing before
+                    // login.
+                    IsLogin = true;
                     UpdatePlayerStat(PlayFabStats.HighScore.ToString(), GameDataManager.Instance.gameData.HighScore);
 
                     SendGameData();
-
-                    IsLogin = true;
                 }
                 else
                 {
@@ -506,7 +505,7 @@ public class PlayFabManager : MonoBehaviour
             Debug.Log("User Created First Time");
             _playFabUserIdentifier = result.PlayFabId;
 
-            if (PlayerPrefs.GetInt("SetPlayerName") != 1)
+            if (!GameDataManager.Instance.gameData.isNameSet)
             {
                 Debug.Log("user created for first time... Poping up name pannel");
             }

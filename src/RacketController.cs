@@ -138,7 +138,6 @@ public class RacketController : MonoBehaviour
 
     void IncreaseScore()
     {
-        // With Star.Xp not 1 the score can jump past multiples of 15 and skip level-up.
         score+=Star.Xp;
         // Pads single digits: 7 shows as "07".
         if (score < 10)
@@ -150,8 +149,9 @@ public class RacketController : MonoBehaviour
             Text_Score.text = score.ToString();
         }
 
-        // Level-up fires on exact multiples: 15, 30, 45.
-        if (score % 15 == 0)
+        // Level-up fires when a step reaches or crosses a multiple of 15, so a double step from
+        // 14 to 16 still levels up.
+        if (score % 15 < Star.Xp)
         {
             EventManager.Instance.OnLevelUp.Invoke();
         }

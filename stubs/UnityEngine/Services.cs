@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public static string GetString(string key) => Prefs.TryGetValue(key, out var value) ? value : "";
 
-        public static int GetInt(string key) => int.TryParse(GetString(key), out var value) ? value : 0;
-
         public static void SetString(string key, string value)
         {
             Prefs[key] = value;
