@@ -1,6 +1,7 @@
 // Stand-in for the PlayFab client API (PlayFab) and the game service's server behind it: accounts
 // per login identity, user data, statistics and leaderboards, kept in playfab.json in the data
-// folder. Callbacks run on a later frame, in the order of the calls.
+// folder. Callbacks run on a later frame, in the order of the calls; a call made before a login
+// has been answered gets an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,13 +30,13 @@ namespace PlayFab
     public static class PlayFabClientAPI
     {
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
-            PlayFabServer.Call(s => s.Login(LoginIdentityProvider.CustomId, request.CustomId, request.CreateAccount == true), resultCallback, errorCallback);
+            PlayFabServer.Call(s => s.Login(LoginIdentityProvider.CustomId, request.CustomId, request.CreateAccount == true), resultCallback, errorCallback, false);
 
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
-            PlayFabServer.Call(s => s.Login(LoginIdentityProvider.AndroidDevice, request.AndroidDeviceId, request.CreateAccount == true), resultCallback, errorCallback);
+            PlayFabServer.Call(s => s.Login(LoginIdentityProvider.AndroidDevice, request.AndroidDeviceId, request.CreateAccount == true), resultCallback, errorCallback, false);
 
         public static void LoginWithIOSDeviceID(LoginWithIOSDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
-            PlayFabServer.Call(s => s.Login(LoginIdentityProvider.IOSDevice, request.DeviceId, request.CreateAccount == true), resultCallback, errorCallback);
+            PlayFabServer.Call(s => s.Login(LoginIdentityProvider.IOSDevice, request.DeviceId, request.CreateAccount == true), resultCallback, errorCallback, false);
 
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabServer.Call(s =>
@@ -93,7 +94,6 @@ namespace PlayFab
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabServer.Call(s =>
             {
-                _ = s.Player;
                 var ranked = s.accounts.Where(a => a.Statistics.ContainsKey(request.StatisticName)).OrderByDescending(a => a.Statistics[request.StatisticName]);
                 return new GetLeaderboardResult
                 {
@@ -140,11 +140,15 @@ namespace PlayFab
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "playfab.json");
 
-        internal static void Call<T>(Func<PlayFabServer, T> work, Action<T> resultCallback, Action<PlayFabError> errorCallback)
+        internal static void Call<T>(Func<PlayFabServer, T> work, Action<T> resultCallback, Action<PlayFabError> errorCallback, bool needsLogin = true)
         {
             if (instance == null)
             {
                 instance = new GameObject("[PlayFab]").AddComponent<PlayFabServer>();
+            }
+            if (needsLogin && instance.loggedIn == null)
+            {
+                work = s => throw new PlayFabException(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
             }
             instance.pending.Enqueue(() => instance.Answer(work, resultCallback, errorCallback));
         }
@@ -187,9 +191,7 @@ namespace PlayFab
             return new LoginResult { PlayFabId = account.PlayFabId, NewlyCreated = created };
         }
 
-        internal Account Player => loggedIn == null
-            ? throw new PlayFabException(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method")
-            : Find(loggedIn);
+        internal Account Player => Find(loggedIn);
 
         internal Account Find(string playFabId) => accounts.FirstOrDefault(a => a.PlayFabId == playFabId)
             ?? throw new PlayFabException(PlayFabErrorCode.AccountNotFound, "User not found");
