@@ -28,23 +28,13 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go)
-            {
-                go.Destroy();
-            }
-            else if (obj is Component c && c.gameObject.components.Remove(c))
-            {
-                if (c is MonoBehaviour m && m.Running)
-                {
-                    Engine.Send(m, "OnDisable");
-                }
-                c.destroyed = true;
-            }
-        }
+        /// <summary>
+        /// Destroys the object with its children and components, sending OnDisable to the
+        /// scripts that were running.
+        /// </summary>
+        public static void Destroy(GameObject obj) => obj.Destroy();
 
-        public static void DestroyObject(Object obj) => Destroy(obj);
+        public static void DestroyObject(GameObject obj) => obj.Destroy();
 
         /// <summary>
         /// There is one scene and no scene loads, so every object already lives until the unload.

@@ -109,19 +109,18 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Force,
-        Impulse,
+        Impulse = 1,
     }
 
     /// <summary>
-    /// No simulation: forces only add to the velocity, with a mass of 1.
+    /// No simulation: an impulse only adds to the velocity, with a mass of 1.
     /// </summary>
     public class Rigidbody : Component
     {
         public bool isKinematic;
         public Vector3 velocity;
 
-        public void AddForce(Vector3 force, ForceMode mode) => velocity += mode == ForceMode.Impulse ? force : force * Time.deltaTime;
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
     }
 
     public class Collider : Component
