@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Host
 {
-    public const float FrameSeconds = 0.02f;
+    const float FrameSeconds = 0.02f;
 
     readonly GameObject ball;
 
