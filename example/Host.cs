@@ -16,6 +16,7 @@ public class Host
     const float FrameSeconds = 0.02f;
 
     readonly GameObject ball;
+    readonly EffectManager effects;
 
     /// <summary>
     /// Unloads any earlier scene and builds a new one for the platform: pc, android or ios.
@@ -118,7 +119,7 @@ public class Host
         Tap("Btn_NoThanks", panel, () => offer.NoThanks_Click());
         offer = panel.gameObject.AddComponent<Continue>();
         Put("Camera", table, -80.84f, 2.2f, 4.2f).AddComponent<FollowCamera>();
-        new GameObject("EffectManager").AddComponent<EffectManager>();
+        effects = new GameObject("EffectManager").AddComponent<EffectManager>();
         Put("HitParticle", table, at.x, at.y, at.z).AddComponent<ParticleSystem>().gameObject.SetActive(false);
         Put("Coin", table, -80.6f, 1.2f, 6.0f).AddComponent<Coin>().Txt_Coins = coins;
         Put("Star", table, -81.1f, 1.2f, 6.0f).AddComponent<Star>();
@@ -217,7 +218,10 @@ public class Host
                     Get<InputField>(words[1])?.text = string.Join(" ", words.Skip(2));
                     break;
                 case "tilt":
-                    Input.acceleration = new Vector3(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]));
+                    Input.acceleration = Vector(words);
+                    break;
+                case "ball":
+                    ball.transform.localPosition = Vector(words);
                     break;
                 case "touch":
                     var target = Get<Transform>(words[1])?.gameObject;
@@ -239,7 +243,7 @@ public class Host
                     {
                         Show(root, 0);
                     }
-                    Console.WriteLine($"timeScale {Time.timeScale:0.00} volume {AudioListener.volume:0.00}");
+                    Console.WriteLine($"timeScale {Time.timeScale:0.00} volume {AudioListener.volume:0.00} racket {effects.Racket_Material.color} ball {effects.Ball_Material.color}");
                     break;
                 default:
                     Console.WriteLine("unknown command " + words[0]);
@@ -252,6 +256,8 @@ public class Host
         }
         Engine.Frame(FrameSeconds);
     }
+
+    static Vector3 Vector(string[] words) => new Vector3(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]));
 
     static T Get<T>(string name) where T : Component
     {

@@ -231,7 +231,7 @@ public class JobTests : GameTest
         Play();
         float during = -1;
         EventManager.Instance.OnAdShowing.AddListener(() => during = AudioListener.volume);
-        Run("touch Floor", "click Btn_Video");
+        Run("touch Floor", "click Btn_Video", "wait 1.2");
         Assert.Equal(1, Count("showing rewarded video ad"));
         Assert.Equal(0, during);
         Assert.Equal(1, AudioListener.volume);

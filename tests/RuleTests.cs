@@ -39,7 +39,7 @@ public class RuleTests : GameTest
             Run("wait 4");
             Assert.Equal(Math.Min(1.5f, MathF.Pow(1.05f, level)), Time.timeScale, 3);
         }
-        Run("touch Floor", "click Btn_Video", "wait 1.2");
+        Run("touch Floor", "click Btn_Video", "wait 2.5");
         Assert.Equal(1.5f, Time.timeScale);
         Run("touch Floor", "click Btn_NoThanks", "wait 3", "click Btn_Play", "wait 2.5");
         Assert.Equal(1f, Time.timeScale);
@@ -116,7 +116,7 @@ public class RuleTests : GameTest
         Start();
         Play();
         Hit(2);
-        Run("touch Floor", "click Btn_Video", "wait 1.2");
+        Run("touch Floor", "click Btn_Video", "wait 2.5");
         Assert.False(Object("ContinuePanel").activeSelf);
         Assert.Equal(1f, Time.timeScale);
         Hit(1);

@@ -1,6 +1,7 @@
 // Stand-in for the Chartboost ad network SDK (ChartboostSDK): it caches and shows ads, raising the
-// SDK's events; a shown ad is only logged.
+// SDK's events; a shown ad is only logged, and stays open for 1 s of unscaled time.
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace ChartboostSDK
@@ -105,12 +106,15 @@ namespace ChartboostSDK
             if (Show(ref interstitial, "interstitial", location, shouldDisplayInterstitial, didFailToLoadInterstitial))
             {
                 didDisplayInterstitial?.Invoke(location);
-                didCloseInterstitial?.Invoke(location);
-                didDismissInterstitial?.Invoke(location);
-                if (autoCache)
+                AdScreen.CloseLater(() =>
                 {
-                    cacheInterstitial(location);
-                }
+                    didCloseInterstitial?.Invoke(location);
+                    didDismissInterstitial?.Invoke(location);
+                    if (autoCache)
+                    {
+                        cacheInterstitial(location);
+                    }
+                });
             }
         }
 
@@ -120,13 +124,16 @@ namespace ChartboostSDK
             {
                 willDisplayVideo?.Invoke(location);
                 didDisplayRewardedVideo?.Invoke(location);
-                didCompleteRewardedVideo?.Invoke(location, 1);
-                didCloseRewardedVideo?.Invoke(location);
-                didDismissRewardedVideo?.Invoke(location);
-                if (autoCache)
+                AdScreen.CloseLater(() =>
                 {
-                    cacheRewardedVideo(location);
-                }
+                    didCompleteRewardedVideo?.Invoke(location, 1);
+                    didCloseRewardedVideo?.Invoke(location);
+                    didDismissRewardedVideo?.Invoke(location);
+                    if (autoCache)
+                    {
+                        cacheRewardedVideo(location);
+                    }
+                });
             }
         }
 
@@ -151,5 +158,29 @@ namespace ChartboostSDK
 
         public static void trackInAppGooglePlayPurchaseEvent(string title, string description, string price, string currency, string productID, string purchaseData, string purchaseSignature) =>
             Debug.Log("purchase tracked: " + productID);
+    }
+
+    /// <summary>
+    /// The hidden engine component that keeps a shown ad open for 1 s of unscaled time; made on
+    /// first use, so a scene unload drops the open ad with it.
+    /// </summary>
+    class AdScreen : MonoBehaviour
+    {
+        static AdScreen instance;
+
+        internal static void CloseLater(Action close)
+        {
+            if (instance == null)
+            {
+                instance = new GameObject("[Chartboost]").AddComponent<AdScreen>();
+            }
+            instance.StartCoroutine(Open(close));
+        }
+
+        static IEnumerator Open(Action close)
+        {
+            yield return new WaitForSecondsRealtime(1);
+            close();
+        }
     }
 }

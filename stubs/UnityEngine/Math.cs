@@ -125,6 +125,8 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
+
+        public override string ToString() => $"RGBA({r:0.00}, {g:0.00}, {b:0.00}, {a:0.00})";
     }
 
     public static class Random

@@ -142,7 +142,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Color color;
+        public Color color = new Color(1, 1, 1, 1);
     }
 
     public class Sprite : Object
