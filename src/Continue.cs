@@ -14,11 +14,12 @@ public class Continue : MonoBehaviour {
     public Image image_continue;
     public GameObject Racket;
     public GameObject Ball;
+    UnityAction onVideoReward;
 
     void Start () {
         // The ball is made kinematic so physics does not fight the tween. Physics and OnGameStart
         // wait until the racket tween finishes, one second later.
-        EventManager.Instance.OnViedoRewardSuccessfuly.AddListener(() => {
+        EventManager.Instance.OnViedoRewardSuccessfuly.AddListener(onVideoReward = () => {
             Ball.GetComponent<Rigidbody>().isKinematic = true;
             Ball.transform.DOLocalJump(new Vector3(-80.84f, 1.23f, 6.219f), 0.5f, 1, 1).SetUpdate(UpdateType.Fixed, true);
            
@@ -31,6 +32,14 @@ public class Continue : MonoBehaviour {
             });
             gameObject.SetActive(false);
         });
+    }
+
+    /// <summary>
+    /// The event hub outlives the scene, so the listeners added in Start are taken off it here.
+    /// </summary>
+    void OnDestroy()
+    {
+        EventManager.Instance.OnViedoRewardSuccessfuly.RemoveListener(onVideoReward);
     }
 	
 	// Update is called once per frame

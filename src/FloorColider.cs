@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 
 public class FloorColider : MonoBehaviour {
     
@@ -11,11 +12,13 @@ public class FloorColider : MonoBehaviour {
     /// </summary>
     float timeScale;
     public GameObject ContinuePanel;
+    UnityAction<bool> onGameStart;
+    UnityAction onNextLevelStart;
 
     private void Start()
     {
         timeScale = Time.timeScale;
-        EventManager.Instance.OnGameStart.AddListener((bool isResume) =>
+        EventManager.Instance.OnGameStart.AddListener(onGameStart = (bool isResume) =>
         {
             IsCollided = false;
             if (!isResume)
@@ -28,7 +31,7 @@ public class FloorColider : MonoBehaviour {
                 Time.timeScale = timeScale;
             }
         });
-        EventManager.Instance.OnNextLevelStart.AddListener(() => {
+        EventManager.Instance.OnNextLevelStart.AddListener(onNextLevelStart = () => {
             // Raises speed 5% per level, capped at 1.5. Example: 1 → 1.05 → 1.1025.
             timeScale = timeScale + (timeScale / 100 * 5);
             if (timeScale > 1.5f)
@@ -37,6 +40,15 @@ public class FloorColider : MonoBehaviour {
             }
             Time.timeScale = timeScale;
         });
+    }
+
+    /// <summary>
+    /// The event hub outlives the scene, so the listeners added in Start are taken off it here.
+    /// </summary>
+    private void OnDestroy()
+    {
+        EventManager.Instance.OnGameStart.RemoveListener(onGameStart);
+        EventManager.Instance.OnNextLevelStart.RemoveListener(onNextLevelStart);
     }
 
     private void OnCollisionEnter(Collision col)

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 
@@ -32,6 +33,7 @@ public class LeaderboardManager : MonoBehaviour
     public GameObject NamePanel;
 
     private List<GameObject> _tabs = new List<GameObject>();
+    private UnityAction<List<PlayerData>> _onLeaderboardReady;
 
     void Start()
     {
@@ -41,10 +43,18 @@ public class LeaderboardManager : MonoBehaviour
             Instance = this;
         }
 
-        EventManager.Instance.OnLeaderboardReadyToShow.AddListener((List<PlayerData> value) =>
+        EventManager.Instance.OnLeaderboardReadyToShow.AddListener(_onLeaderboardReady = (List<PlayerData> value) =>
         {
             PopulateLeaderboard(value);
         });
+    }
+
+    /// <summary>
+    /// The event hub outlives the scene, so the listeners added in Start are taken off it here.
+    /// </summary>
+    private void OnDestroy()
+    {
+        EventManager.Instance.OnLeaderboardReadyToShow.RemoveListener(_onLeaderboardReady);
     }
 
     private void PopulateLeaderboard(List<PlayerData> playersdata)

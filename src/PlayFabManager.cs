@@ -74,10 +74,11 @@ public class PlayFabManager : MonoBehaviour
         if (Instance == null)
         {
             Instance = this;
+            DontDestroyOnLoad(gameObject);
         }
         else
         {
-            DontDestroyOnLoad(gameObject);
+            Destroy(gameObject);
         }
     }
 
@@ -469,9 +470,9 @@ public class PlayFabManager : MonoBehaviour
                         PlayerData.PlayerFabId = item.PlayFabId;
 
 
-                        // Reads Profile.Origination.Value directly, which needs the profile and
-                        // its origination in every entry.
-                        PlayerData.origination = item.Profile.Origination.Value;
+                        // A profile without an origination gets the enum's first value, which
+                        // shows no platform icon.
+                        PlayerData.origination = item.Profile.Origination.GetValueOrDefault();
                         Debug.Log("data.origination" + PlayerData.origination);
 
                         playersdata.Add(PlayerData);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class RacketController : MonoBehaviour
@@ -39,6 +40,9 @@ public class RacketController : MonoBehaviour
 
     Matrix4x4 calibrationMatrix;
 
+    UnityAction<bool> onGameStart;
+    UnityAction onGameOver, onNextLevelStart, onLevelUp;
+
 
     void Start()
     {
@@ -47,7 +51,7 @@ public class RacketController : MonoBehaviour
 
         // The tilt at the moment play starts becomes the neutral pose; a resume recalibrates but
         // keeps the score.
-        EventManager.Instance.OnGameStart.AddListener((bool isResume) =>
+        EventManager.Instance.OnGameStart.AddListener(onGameStart = (bool isResume) =>
         {
             calibrateAccelerometer();
             _InputDir = GetAccelerometer(Input.acceleration);
@@ -63,7 +67,7 @@ public class RacketController : MonoBehaviour
         });
 
         // Keeps the larger of run score and stored high score, then sends the stat and saves.
-        EventManager.Instance.OnGameOver.AddListener(() =>
+        EventManager.Instance.OnGameOver.AddListener(onGameOver = () =>
         {
             isGameStarted = false;
             if (score > GameDataManager.Instance.gameData.HighScore)
@@ -75,16 +79,27 @@ public class RacketController : MonoBehaviour
             EventManager.Instance.OnGameDataUpdatedSuccessfuly.Invoke();
         });
 
-        EventManager.Instance.OnNextLevelStart.AddListener(() =>
+        EventManager.Instance.OnNextLevelStart.AddListener(onNextLevelStart = () =>
         {
             isGameStarted = true;
         });
 
-        EventManager.Instance.OnLevelUp.AddListener(() =>
+        EventManager.Instance.OnLevelUp.AddListener(onLevelUp = () =>
         {
             isGameStarted = false;
         });
 
+    }
+
+    /// <summary>
+    /// The event hub outlives the scene, so the listeners added in Start are taken off it here.
+    /// </summary>
+    void OnDestroy()
+    {
+        EventManager.Instance.OnGameStart.RemoveListener(onGameStart);
+        EventManager.Instance.OnGameOver.RemoveListener(onGameOver);
+        EventManager.Instance.OnNextLevelStart.RemoveListener(onNextLevelStart);
+        EventManager.Instance.OnLevelUp.RemoveListener(onLevelUp);
     }
 
 

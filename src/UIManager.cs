@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
 using Newtonsoft.Json;
@@ -49,6 +50,9 @@ public class UIManager : MonoBehaviour
     public bool isSettingVisible;
     public GameObject Text_NotValidate;
     public GameObject PlayerNamePanel;
+    UnityAction<List<PlayerData>> onLeaderboardReady;
+    UnityAction<bool> onGameStart;
+    UnityAction onGameDataUpdated, onLevelUp, onGameOver;
 
     void Start()
     {
@@ -56,15 +60,15 @@ public class UIManager : MonoBehaviour
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         // The leaderboard button is enabled only once leaderboard data has arrived. The list
         // passed in is not used here.
-        EventManager.Instance.OnLeaderboardReadyToShow.AddListener((List<PlayerData> b) => { Btn_LeaderBoard.GetComponent<Button>().interactable = true; });
-        EventManager.Instance.OnGameDataUpdatedSuccessfuly.AddListener(() =>
+        EventManager.Instance.OnLeaderboardReadyToShow.AddListener(onLeaderboardReady = (List<PlayerData> b) => { Btn_LeaderBoard.GetComponent<Button>().interactable = true; });
+        EventManager.Instance.OnGameDataUpdatedSuccessfuly.AddListener(onGameDataUpdated = () =>
         {
             Text_HighScore.text = GameDataManager.Instance.gameData.HighScore.ToString();
             Text_Coins.text = GameDataManager.Instance.gameData.Coins.ToString();
             Text_PlayerName.text = GameDataManager.Instance.gameData.PlayerName;
         });
 
-        EventManager.Instance.OnLevelUp.AddListener(() =>
+        EventManager.Instance.OnLevelUp.AddListener(onLevelUp = () =>
         {
             // The ball is made kinematic so that the tweened jump is not fought by physics. It is
             // released only when the banner finishes.
@@ -124,7 +128,7 @@ public class UIManager : MonoBehaviour
                 });
         });
 
-        EventManager.Instance.OnGameStart.AddListener((bool b) =>
+        EventManager.Instance.OnGameStart.AddListener(onGameStart = (bool b) =>
         {
             CurrentScore.SetActive(true);
             HighScore.SetActive(false);
@@ -133,7 +137,7 @@ public class UIManager : MonoBehaviour
             Text_PlayerName.transform.parent.gameObject.SetActive(false);
         });
 
-        EventManager.Instance.OnGameOver.AddListener(() =>
+        EventManager.Instance.OnGameOver.AddListener(onGameOver = () =>
         {
             Text_PlayerName.transform.parent.gameObject.SetActive(true);
             // The menu buttons stay non-interactive until the ball jump below completes, so none
@@ -177,6 +181,18 @@ public class UIManager : MonoBehaviour
             });
         });
 
+    }
+
+    /// <summary>
+    /// The event hub outlives the scene, so the listeners added in Start are taken off it here.
+    /// </summary>
+    void OnDestroy()
+    {
+        EventManager.Instance.OnLeaderboardReadyToShow.RemoveListener(onLeaderboardReady);
+        EventManager.Instance.OnGameDataUpdatedSuccessfuly.RemoveListener(onGameDataUpdated);
+        EventManager.Instance.OnLevelUp.RemoveListener(onLevelUp);
+        EventManager.Instance.OnGameStart.RemoveListener(onGameStart);
+        EventManager.Instance.OnGameOver.RemoveListener(onGameOver);
     }
 
     public void Play_Click()
@@ -361,10 +377,9 @@ public class UIManager : MonoBehaviour
 
     public void Name_OK()
     {
-        // This reads the displayed text components, not InputField.text. Whitespace-only input
-        // passes the check.
-        if(InputText_PlayerFirstName.textComponent.text == string.Empty ||
-            InputText_PlayerLastName.textComponent.text == string.Empty)
+        // Whitespace-only input passes the check.
+        if(InputText_PlayerFirstName.text == string.Empty ||
+            InputText_PlayerLastName.text == string.Empty)
         {
             Text_NotValidate.SetActive(true);
         }
@@ -372,7 +387,7 @@ public class UIManager : MonoBehaviour
         {
             // The name is stored as "First Last". The local display is refreshed through the
             // update event before the online calls are made.
-            GameDataManager.Instance.gameData.PlayerName = InputText_PlayerFirstName.textComponent.text + " " + InputText_PlayerLastName.textComponent.text;
+            GameDataManager.Instance.gameData.PlayerName = InputText_PlayerFirstName.text + " " + InputText_PlayerLastName.text;
             GameDataManager.Instance.gameData.isNameSet = true;
             EventManager.Instance.OnGameDataUpdatedSuccessfuly.Invoke();
             // The high score is sent along with the name save.

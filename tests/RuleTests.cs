@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -74,6 +78,7 @@ public class RuleTests : GameTest
     [Fact]
     public void TheLeaderboardRanksNumbersNamesAndMarksPlayersAndANewFetchReplacesTheRows()
     {
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "playfab.json"), "[{\"PlayFabId\": \"0A1B2C3D4E5F6071\", \"DisplayName\": \"Cy Ash\", \"Statistics\": {\"HighScore\": 10}}]");
         SaveLocal(20, 0);
         Start("ios");
         Run("wait 0.1");
@@ -83,7 +88,7 @@ public class RuleTests : GameTest
         SaveLocal(35, 0, "Bob Day");
         Start("pc");
         Run("wait 0.1");
-        var rows = new[] { "1 Ann Lee 50 GooglePlay", "2 Bob Day 35", "3 no name 20 GameCenter" };
+        var rows = new[] { "1 Ann Lee 50 GooglePlay", "2 Bob Day 35", "3 no name 20 GameCenter", "4 Cy Ash 10" };
         Assert.Equal(rows, Rows());
         Assert.Equal(rows, Leaderboard());
     }
@@ -159,5 +164,48 @@ public class RuleTests : GameTest
         Assert.False(showing);
         Assert.Equal(0, Count("showing rewarded video ad"));
         Assert.True(Object("ContinuePanel").activeSelf);
+    }
+
+    [Fact]
+    public void ASecondAdOrOnlineManagerDestroysItselfSoAdsAnswerOnce()
+    {
+        Start();
+        var ads = UnityEngine.Object.Instantiate(Object("ChartBoostManager"));
+        var online = UnityEngine.Object.Instantiate(Object("PlayFabManager"));
+        Play();
+        int rewards = 0;
+        EventManager.Instance.OnViedoRewardSuccessfuly.AddListener(() => rewards++);
+        Run("touch Floor", "click Btn_Video", "wait 2.5");
+        Assert.True(ads == null && online == null);
+        Assert.Equal(1, rewards);
+    }
+
+    [Fact]
+    public void ScriptsDestroyedWithTheirSceneNoLongerAnswerTheEventHub()
+    {
+        Start();
+        Play();
+        Hit(2);
+        Run("touch Floor", "wait 0.1");
+        var (ball, coins, racket) = (Get<Rigidbody>("Ball"), Get<Text>("Text_Coins"), Get<EffectManager>("EffectManager").Racket_Material);
+        var colour = racket.color;
+        // What a scene unload destroys; the event hub and the managers stay.
+        foreach (var root in new[] { "Canvas", "Tab", "UIManager", "LeaderboardManager", "Table", "EffectManager" })
+        {
+            UnityEngine.Object.Destroy(Object(root));
+        }
+        int objects = Engine.Objects.Count();
+        GameDataManager.Instance.gameData.Coins = 5;
+        var hub = EventManager.Instance;
+        hub.OnLevelUp.Invoke();
+        hub.OnViedoRewardSuccessfuly.Invoke();
+        hub.OnGameOver.Invoke();
+        hub.OnGameDataUpdatedSuccessfuly.Invoke();
+        hub.OnLeaderboardReadyToShow.Invoke(new List<PlayerData> { new PlayerData() });
+        Assert.Equal(objects, Engine.Objects.Count());
+        Assert.Equal(0, GameDataManager.Instance.gameData.HighScore);
+        Assert.Equal("0", coins.text);
+        Assert.False(ball.isKinematic);
+        Assert.Equal(colour, racket.color);
     }
 }

@@ -122,7 +122,10 @@ namespace PlayFab
     class Account
     {
         public string PlayFabId, Identity, DisplayName;
-        public LoginIdentityProvider Provider;
+        /// <summary>
+        /// None for an account made other than by a login, so its profile has no origination.
+        /// </summary>
+        public LoginIdentityProvider? Provider;
         public Dictionary<string, string> Data = new Dictionary<string, string>();
         public Dictionary<string, int> Statistics = new Dictionary<string, int>();
     }

@@ -17,6 +17,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => calls.Add(call);
 
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
+
         public void Invoke()
         {
             foreach (var call in calls.ToArray())
@@ -31,6 +33,8 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
+
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -30,7 +30,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Destroys the object with its children and components, sending OnDisable to the
-        /// scripts that were running.
+        /// scripts that were running and then OnDestroy to those that had woken.
         /// </summary>
         public static void Destroy(GameObject obj) => obj.Destroy();
 
@@ -169,6 +169,10 @@ namespace UnityEngine
 
         void MarkDestroyed()
         {
+            foreach (var m in components.OfType<MonoBehaviour>().Where(m => m.awake))
+            {
+                Engine.Send(m, "OnDestroy");
+            }
             destroyed = true;
             components.ForEach(c => c.destroyed = true);
             transform.children.ForEach(c => c.gameObject.MarkDestroyed());
@@ -224,7 +228,7 @@ namespace UnityEngine
                 awake = true;
                 Engine.Send(this, "Awake");
             }
-            if (enabled)
+            if (enabled && !destroyed)
             {
                 Engine.Send(this, "OnEnable");
             }
