@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class Clock : MonoBehaviour
 {
-    private float crrentTimeScale;
+    private float currentTimeScale;
     /// <summary>
     /// Spins 10 degrees every 0.2 s forever. The true flag makes it ignore Time.timeScale.
     /// </summary>
@@ -26,7 +26,7 @@ public class Clock : MonoBehaviour
                 gameObject.transform.DOScale(0, 0.2f);
                 // Saves the current speed and runs at normal speed for 5 seconds. The realtime
                 // wait keeps those 5 seconds from stretching with timeScale.
-                crrentTimeScale = Time.timeScale;
+                currentTimeScale = Time.timeScale;
                 Time.timeScale = 1f;
                 StartCoroutine(ResetToCurrentTime());
             }
@@ -35,6 +35,6 @@ public class Clock : MonoBehaviour
     IEnumerator ResetToCurrentTime()
     {
         yield return new WaitForSecondsRealtime(5f);
-        Time.timeScale = crrentTimeScale;
+        Time.timeScale = currentTimeScale;
     }
 }

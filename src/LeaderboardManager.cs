@@ -14,7 +14,7 @@ public class PlayerData
     public string DisplayName;
     public int Score;
     public int Position;
-    public string PlayerFabId;
+    public string PlayFabId;
     public PlayFab.ClientModels.LoginIdentityProvider origination;
    
 }
@@ -59,7 +59,7 @@ public class LeaderboardManager : MonoBehaviour
 
     private void PopulateLeaderboard(List<PlayerData> playersdata)
     {
-        DestoryTabs();
+        DestroyTabs();
 
         // Re-sorted by score, and row numbers are counted here from 1 instead of using the server
         // Position.
@@ -111,7 +111,7 @@ public class LeaderboardManager : MonoBehaviour
     /// <summary>
     /// Every earlier tab is removed so a new fetch does not append rows to the old list.
     /// </summary>
-    private void DestoryTabs()
+    private void DestroyTabs()
     {
         foreach (var tab in _tabs)
         {

@@ -90,7 +90,7 @@ public class PlayFabManager : MonoBehaviour
         //Custom Login
         if (PC)
         {
-            CustomIdRquestParameterSettings();
+            CustomIdRequestParameterSettings();
 
             PlayFabClientAPI.LoginWithCustomID(customIDRequest, CustomIdLoginResultCallBack, CustomIdLoginErrorCallBack,null,null);
 
@@ -101,7 +101,7 @@ public class PlayFabManager : MonoBehaviour
         if (Andriod)
         {
             GetDeviceID_Name();
-            AndriodIdRquestParameterSettings();
+            AndriodIdRequestParameterSettings();
 
             PlayFabClientAPI.LoginWithAndroidDeviceID(AndriodDeviceRequest, (result) =>
             {
@@ -169,7 +169,7 @@ public class PlayFabManager : MonoBehaviour
         {
            
             GetDeviceID_Name();
-            iOSIdRquestParameterSettings();
+            iOSIdRequestParameterSettings();
             PlayFabClientAPI.LoginWithIOSDeviceID(iOSDeviceRequest, (result) =>
             {
                 var JsonObject = result.ToString();
@@ -260,14 +260,14 @@ public class PlayFabManager : MonoBehaviour
     }
 
     
-    private void CustomIdRquestParameterSettings()
+    private void CustomIdRequestParameterSettings()
     {
         // Every PC login uses this same fixed custom ID, so all PC runs share one account.
         customIDRequest.CustomId = "TestPlayer123";
         customIDRequest.CreateAccount = true;
         customIDRequest.TitleId = TitleID;
     }
-    private void AndriodIdRquestParameterSettings()
+    private void AndriodIdRequestParameterSettings()
     {
         AndriodDeviceRequest.AndroidDeviceId = DeviceId;
         AndriodDeviceRequest.AndroidDevice = DeviceName;
@@ -275,7 +275,7 @@ public class PlayFabManager : MonoBehaviour
         AndriodDeviceRequest.CreateAccount = true;
         AndriodDeviceRequest.TitleId = TitleID;
     }
-    private void iOSIdRquestParameterSettings()
+    private void iOSIdRequestParameterSettings()
     {
         iOSDeviceRequest.DeviceId = DeviceId;
         iOSDeviceRequest.DeviceModel = DeviceName;
@@ -289,7 +289,7 @@ public class PlayFabManager : MonoBehaviour
 
         SetPlayerDisplayName();
 
-        PlayFabClientAPI.UpdateUserTitleDisplayName(UpdateTitleNameRequest, UpdatePlayerDisplayNameResulCallBack, UpdatePlayerNameErrorCallBack, null, null);
+        PlayFabClientAPI.UpdateUserTitleDisplayName(UpdateTitleNameRequest, UpdatePlayerDisplayNameResultCallBack, UpdatePlayerNameErrorCallBack, null, null);
     }
 
 
@@ -429,7 +429,7 @@ public class PlayFabManager : MonoBehaviour
             var Request = new UpdatePlayerStatisticsRequest { Statistics = StatsList };
             PlayFabClientAPI.UpdatePlayerStatistics(Request, (result) =>
             {
-                OnUpdateStatSucessEvent();
+                OnUpdateStatSuccessEvent();
             }, (error) =>
             {
                 Debug.Log("Sending Stat Failed" + error.GenerateErrorReport() + "");
@@ -467,7 +467,7 @@ public class PlayFabManager : MonoBehaviour
                         PlayerData.DisplayName = item.DisplayName;
                         PlayerData.Position = item.Position;
                         PlayerData.Score = item.StatValue;
-                        PlayerData.PlayerFabId = item.PlayFabId;
+                        PlayerData.PlayFabId = item.PlayFabId;
 
 
                         // A profile without an origination gets the enum's first value, which
@@ -554,7 +554,7 @@ public class PlayFabManager : MonoBehaviour
     }
 
     
-    void UpdatePlayerDisplayNameResulCallBack(UpdateUserTitleDisplayNameResult result)
+    void UpdatePlayerDisplayNameResultCallBack(UpdateUserTitleDisplayNameResult result)
     {
         Debug.Log("DisPlay Name Updated Sucessfully" + result.ToString());
     }
@@ -575,7 +575,7 @@ public class PlayFabManager : MonoBehaviour
     {
         Debug.Log("Failed to Fetch Data From Server");
     }
-    void OnUpdateStatSucessEvent()
+    void OnUpdateStatSuccessEvent()
     {
         Debug.Log("Stats Updated Succesfully");
     }
