@@ -65,7 +65,6 @@ public class LeaderboardManager : MonoBehaviour
         // Position.
         playersdata = playersdata.OrderByDescending(x => x.Score).ToList();
 
-        int Index = 0;
         int Position = 0;
 
         for (int i = 0; i < playersdata.Count; i++)

@@ -105,8 +105,6 @@ public class PlayFabManager : MonoBehaviour
 
             PlayFabClientAPI.LoginWithAndroidDeviceID(AndriodDeviceRequest, (result) =>
             {
-                var JsonObject = result.ToString();
-                
                 // A newly created account has nothing on the server, so local data is pushed up;
                 // an existing account is read first and merged in UpdateDataLocally.
                 if (result.NewlyCreated)
@@ -172,8 +170,6 @@ public class PlayFabManager : MonoBehaviour
             iOSIdRequestParameterSettings();
             PlayFabClientAPI.LoginWithIOSDeviceID(iOSDeviceRequest, (result) =>
             {
-                var JsonObject = result.ToString();
-
                 // Unlike the Android path, the display name update is sent even when the name
                 // panel is shown.
                 if (result.NewlyCreated)
@@ -229,12 +225,12 @@ public class PlayFabManager : MonoBehaviour
     {
         if (PlayerPrefs.HasKey(PlayFabStats.GameData.ToString()))
         {
-            GameData a = JsonConvert.DeserializeObject<GameData>(PlayerPrefs.GetString(PlayFabStats.GameData.ToString()));
-            GameDataManager.Instance.gameData.Coins = a.Coins;
-            GameDataManager.Instance.gameData.HighScore = a.HighScore;
-            GameDataManager.Instance.gameData.isNameSet = a.isNameSet;
-            GameDataManager.Instance.gameData.PlayerName = a.PlayerName;
-            GameDataManager.Instance.gameData.platform = a.platform;
+            GameData saved = JsonConvert.DeserializeObject<GameData>(PlayerPrefs.GetString(PlayFabStats.GameData.ToString()));
+            GameDataManager.Instance.gameData.Coins = saved.Coins;
+            GameDataManager.Instance.gameData.HighScore = saved.HighScore;
+            GameDataManager.Instance.gameData.isNameSet = saved.isNameSet;
+            GameDataManager.Instance.gameData.PlayerName = saved.PlayerName;
+            GameDataManager.Instance.gameData.platform = saved.platform;
 
         }
         EventManager.Instance.OnGameDataUpdatedSuccessfuly.Invoke();
@@ -386,14 +382,14 @@ public class PlayFabManager : MonoBehaviour
             case "GameData":
                 try
                 {
-                    GameData a = JsonConvert.DeserializeObject<GameData>(json);
-                    if (a.Coins > GameDataManager.Instance.gameData.Coins)
+                    GameData fromServer = JsonConvert.DeserializeObject<GameData>(json);
+                    if (fromServer.Coins > GameDataManager.Instance.gameData.Coins)
                     {
-                        GameDataManager.Instance.gameData.Coins = a.Coins;
+                        GameDataManager.Instance.gameData.Coins = fromServer.Coins;
                     }
-                    if (a.HighScore > GameDataManager.Instance.gameData.HighScore)
+                    if (fromServer.HighScore > GameDataManager.Instance.gameData.HighScore)
                     {
-                        GameDataManager.Instance.gameData.HighScore = a.HighScore;
+                        GameDataManager.Instance.gameData.HighScore = fromServer.HighScore;
                     }
                 }
                 catch (Exception e)

@@ -126,10 +126,10 @@ public class RacketController : MonoBehaviour
             differenceZ = CenterPointZ.transform.position - Racket.transform.position;
             // Tilts the racket towards the two centre points, so it leans more the further it is
             // from them.
-            float angle1 = Mathf.Atan2(differenceX.y, differenceX.x) * Mathf.Rad2Deg;
-            float angle2 = Mathf.Atan2(differenceZ.z, differenceZ.y) * Mathf.Rad2Deg;
+            float angleZ = Mathf.Atan2(differenceX.y, differenceX.x) * Mathf.Rad2Deg;
+            float angleX = Mathf.Atan2(differenceZ.z, differenceZ.y) * Mathf.Rad2Deg;
 
-            Racket.transform.rotation = Quaternion.Euler(angle2, 0, angle1 + 90);
+            Racket.transform.rotation = Quaternion.Euler(angleX, 0, angleZ + 90);
         }
     }
 
@@ -179,8 +179,7 @@ public class RacketController : MonoBehaviour
 
     private Vector3 GetAccelerometer(Vector3 accelerator)
     {
-        Vector3 accel = calibrationMatrix.MultiplyVector(accelerator);
-        return accel;
+        return calibrationMatrix.MultiplyVector(accelerator);
     }
 
     /// <summary>
